@@ -104,6 +104,7 @@ namespace Dig
 				// Destroying the pile makes cars that reference it see Unity null and pick a new
 				// target.
 				Destroy (gameObject);
+				Unibus.Dispatch(new EntirePileCollected());
 				return copy;
 			} else {
 				return count;
