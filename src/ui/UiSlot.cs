@@ -145,9 +145,10 @@ namespace ui
                 return;
             } 
             
-            // An empty slot has no price and the price display keeps whatever it showed before.
+            // An empty slot has no price, so the price display is hidden.
             if (slot.isEmpty())
             {
+                setPrice(null);
                 buttonImage.gameObject.SetActive(false);
                 buttonImage.sprite = null;
                 buttonImage.gameObject.SetActive(false);
