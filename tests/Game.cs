@@ -21,16 +21,28 @@ namespace Tests
         public static Scene start(int level = 1, int completedStages = 0, int gold = 0)
         {
             PlayerPrefs.DeleteAll();
+            clearCaches();
+            for (int i = 1; i < level; i++) PlayerPreferences.incrementCurrentLevel();
+            for (int i = 0; i < completedStages; i++) PlayerPreferences.incrementCurrentCompletedLevels();
+            PlayerPreferences.incrementGoldBalanceBy(gold);
+            return Scene.load();
+        }
+
+        /// <summary>Starts the game again on what PlayerPrefs hold.</summary>
+        public static Scene restart()
+        {
+            clearCaches();
+            return Scene.load();
+        }
+
+        static void clearCaches()
+        {
             setStatic(typeof(PlayerPreferences), "goldCount", -1);
             setStatic(typeof(GarageState), "instance", null);
             setStatic(typeof(CarBuilder), "lastBoxDropTime", 0f);
             setStatic(typeof(CarBuilder), "spawned2LevelBoxes", 0);
             GameManager.firstLevelOnboarding = false;
             UnityEngine.Random.InitState(0);
-            for (int i = 1; i < level; i++) PlayerPreferences.incrementCurrentLevel();
-            for (int i = 0; i < completedStages; i++) PlayerPreferences.incrementCurrentCompletedLevels();
-            PlayerPreferences.incrementGoldBalanceBy(gold);
-            return Scene.load();
         }
 
         static void setStatic(System.Type type, string name, object value) =>
