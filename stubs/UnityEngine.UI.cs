@@ -50,8 +50,10 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public bool used { get; private set; }
-        public void Use() => used = true;
+        /// <summary>Nothing else here would take the event, so marking it used changes nothing.</summary>
+        public void Use()
+        {
+        }
     }
 
     public enum EventTriggerType
