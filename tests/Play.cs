@@ -68,13 +68,37 @@ namespace Tests
             Assert.InRange(delivered, 1, cubes - 1);
             Assert.Equal(delivered, PlayerPreferences.getGoldBalance());
             Assert.Contains("gold " + delivered + " ", scene.line("LEVEL"));
-            Assert.EndsWith("delivered " + delivered * 100 / cubes + "%", scene.line("LEVEL"));
+            // The delivered label climbs one percent every 0.3 s up to its target, and stops there.
+            int shown() => int.Parse(scene.line("LEVEL").Split("delivered ")[1].TrimEnd('%'));
+            int before = shown();
+            scene.wait(3);
+            Assert.InRange(shown() - before, 9, 10);
+            scene.wait(30);
+            Assert.Equal(delivered * 100 / cubes, shown());
 
             scene.trip(0);
             Assert.Equal(cubes, PlayerPreferences.getGoldBalance());
             Assert.StartsWith("LEVEL 1 | gold 108 | boost off | progress 0.33", scene.line("LEVEL"));
             Assert.Equal(LevelBuilder.generateFor(1).cubeCount, scene.sum("cube groups: "));
             Assert.Equal("dispatch 0: D_BUGGY_1 level 1 ready", scene.line("dispatch 0"));
+        }
+
+        [Fact]
+        public void theGarageHidesWhileACarIsOutSoAPressCannotLoseTheCubesItCarries()
+        {
+            var scene = Game.start(gold: 600);
+            scene.trip(1);
+            scene.trip(1);
+            scene.tap(0);
+            scene.wait(1.5f);
+            Assert.Equal("garage: hidden", scene.line("garage"));
+
+            scene.garage(2);
+            scene.wait(2.5f);
+            Assert.Equal("garage 2: locked, price 600", scene.line("garage 2"));
+            scene.trip(0);
+
+            Assert.StartsWith("LEVEL 1 | gold 708 | boost off | progress 0.33", scene.line("LEVEL"));
         }
 
         [Fact]

@@ -36,9 +36,9 @@ namespace Dig
 	    void LateUpdate (){
 	        // The shown counter only climbs, so a target below the current value is never shown.
 	        if (currentPercentage == targetPercentage) return;
-	        // lastIncrementTime is never updated, so after the first interval this check no longer
-	        // slows the count.
+	        // One step every incrementInterval.
 	        if (Time.time - lastIncrementTime < incrementInterval) return;
+	        lastIncrementTime = Time.time;
 
 	        currentPercentage++;
 	        // The clamp keeps the count from passing the target.

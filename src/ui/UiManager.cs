@@ -9,7 +9,8 @@ using UnityEngine;
 namespace ui
 {
     /// <summary>
-    /// The main screen: a dispatch button per dig slot, the gift popup, and the garage's slots.
+    /// The main screen: a dispatch button per dig slot, the gift popup, and the garage's slots,
+    /// shown only while every car is home.
     /// </summary>
     public class UiManager : MonoBehaviour
     {
@@ -19,6 +20,7 @@ namespace ui
         [SerializeField] private Transform remoteSlotsContainer;
         [SerializeField] private GameObject newGiftPopup;
         [SerializeField] private UiSlot[] garageSlots;
+        [SerializeField] private GameObject garagePanel;
 
         private readonly List<UiRemoteSlot> remoteSlots = new List<UiRemoteSlot>();
 
@@ -36,6 +38,8 @@ namespace ui
         {
             this.BindUntilDisable<BoxCollected>(message => PlayerPreferences.incrementBoxCount());
             this.BindUntilDisable<GarageStateChanged>(message => initGarageSlots());
+            this.BindUntilDisable<DigSlotStateChanged>(message =>
+                garagePanel.SetActive(remoteSlots.TrueForAll(remoteSlot => remoteSlot.isReady())));
         }
 
         void Start()
