@@ -70,8 +70,8 @@ namespace Dig
                     {
                         if (targetPile != null)
                         {
-                            // Increment cube pile quantity carrying.
-                            carryingCubesCount += targetPile.decrementBy(car.props().capacity);
+                            // Increment cube pile quantity carrying; a -1 sentinel counts as none.
+                            carryingCubesCount = Mathf.Max(carryingCubesCount, 0) + targetPile.decrementBy(car.props().capacity);
                             showDelivery();
 
                             // Check if trip ended.
@@ -376,8 +376,8 @@ namespace Dig
             }
             else // sentinel
             {
-                // -1 marks a trip that collected nothing; it is cleared back to 0 when the car is
-                // delivered or reset.
+                // -1 marks a trip that collected nothing so far; the next pile's cubes replace it, and
+                // it is cleared back to 0 when the car is delivered or reset.
                 carryingCubesCount = -1;
             }
         }

@@ -52,13 +52,13 @@ namespace Dig{
 		{
 			// delivered cube going to pile in the center of the level.
 			this.BindUntilDisable<CubesDelivered>((message) => {
-				// A car returning with more cubes than remain can push cubesRemaining below zero,
-				// and then the level is never completed.
+				// A car returning with more cubes than remain pushes cubesRemaining below zero; that
+				// completes the level too.
 				cubesRemaining -= message.count;
 				// Gold earned = cubes × level multiplier × boost (1 or 2).
 				data.PlayerPreferences.incrementGoldBalanceBy((int)(message.count * getGoldMultiplier() * goldBoost));
 				deliveredPile.setProgress(1 - (cubesRemaining / (float)currentLevelData.cubeCount));
-				if (cubesRemaining == 0) completeLevel();
+				if (cubesRemaining <= 0) completeLevel();
 			});
 			
 			this.BindUntilDisable<GoldCountChanged>((message) => {
