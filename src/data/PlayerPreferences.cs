@@ -24,12 +24,12 @@ namespace data
         private const string HAS_OPENED_GARAGE = "HAS_OPENED_GARAGE";
         private const string HAS_SHOWN_CAR_INFO = "HAS_SHOW_CAR_INFO";
 
-        public static bool hasShowCarInfo()
+        public static bool hasShownCarInfo()
         {
             return PlayerPrefs.GetInt(HAS_SHOWN_CAR_INFO, 0) == 1;
         }
 
-        public static void setHasShowInfo()
+        public static void setHasShownCarInfo()
         {
             PlayerPrefs.SetInt(HAS_SHOWN_CAR_INFO, 1);
         }
@@ -44,8 +44,8 @@ namespace data
         /// </summary>
         public static int decrementBoxCount()
         {
-            int bombsCount = getBoxCount();
-            int newCount = bombsCount - 1;
+            int boxCount = getBoxCount();
+            int newCount = boxCount - 1;
             if (newCount < 0)
             {
                 newCount = 0;
@@ -61,9 +61,9 @@ namespace data
         public static int incrementBoxCount()
         {
             incrementLifetimeCollectedBoxes();
-            int bomsCount = getBoxCount() + 1;
-            PlayerPrefs.SetInt(BOX_COUNT_KEY, bomsCount);
-            return bomsCount;
+            int boxCount = getBoxCount() + 1;
+            PlayerPrefs.SetInt(BOX_COUNT_KEY, boxCount);
+            return boxCount;
         }
 
         public static int getCurrentLevel()
