@@ -101,28 +101,28 @@ namespace Dig{
 
 		// ---- LEVEL
 		void loadNextLevel(){
-			int finishedLevels = data.PlayerPreferences.getCurrentLevel();
+			int currentLevel = data.PlayerPreferences.getCurrentLevel();
 			int currentCompletedLevels = data.PlayerPreferences.getCurrentCompletedLevels();
-            if (finishedLevels == 1 && currentCompletedLevels == 0) {firstLevelOnboarding = true; ui.UiOnboarding.showDestroyCubes();}
-			float progressRatio = LevelCalculator.progressFor(currentCompletedLevels, finishedLevels);
+            if (currentLevel == 1 && currentCompletedLevels == 0) {firstLevelOnboarding = true; ui.UiOnboarding.showDestroyCubes();}
+			float progressRatio = LevelCalculator.progressFor(currentCompletedLevels, currentLevel);
 			// The 0.999 margin allows for float error in the progress ratio.
 			if (progressRatio >= 0.999f) {
 				data.PlayerPreferences.incrementCurrentLevel ();
 				data.PlayerPreferences.resetCurrentCompletedLevels ();
 
-				Unibus.Dispatch(new LeveledUp(finishedLevels+1));
+				Unibus.Dispatch(new LeveledUp(currentLevel+1));
 				// Firebase analytics.
-				Firebase.Analytics.FirebaseAnalytics.LogEvent ("leveled_up", "level", finishedLevels+1);
-                ui.UiGameCenter.getInstance().reportLevel(finishedLevels+1);
+				Firebase.Analytics.FirebaseAnalytics.LogEvent ("leveled_up", "level", currentLevel+1);
+                ui.UiGameCenter.getInstance().reportLevel(currentLevel+1);
 			}
 			// Preferences are read again because the branch above may have changed them.
-			initializelevel(data.PlayerPreferences.getCurrentLevel(), data.PlayerPreferences.getCurrentCompletedLevels());
+			initializeLevel(data.PlayerPreferences.getCurrentLevel(), data.PlayerPreferences.getCurrentCompletedLevels());
 		}
 
 		/// <summary>
 		/// Generates and spawns the level, then resets cars, slots and the delivered pile.
 		/// </summary>
-		void initializelevel(int level, int completedLevels){
+		void initializeLevel(int level, int completedLevels){
 			levelProgressSlider.value = LevelCalculator.progressFor(completedLevels, level);
 			levelText.text = "LEVEL " + level;
 			
