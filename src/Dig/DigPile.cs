@@ -144,7 +144,7 @@ namespace Dig
 				size = 0f;
 			} else {
 				// Linear from 1 at one cube up to 2.3 at 200 or more, e.g. 100 cubes gives 1.65.
-				size = Mathf.Clamp ((float) cubeCount, 0f, maxSizeAt) / maxSizeAt * 1.3f + 1f;
+				size = Mathf.Clamp (cubeCount, 0f, maxSizeAt) / maxSizeAt * (maxSize - minSize) + minSize;
 			}
 			model.localScale = Vector3.one * size;
 			// Raised by half its size so the base of the model rests at the pile's origin.
