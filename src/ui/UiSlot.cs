@@ -96,14 +96,14 @@ namespace ui
                 Firebase.Analytics.FirebaseAnalytics.LogEvent("upgrade_car");
                 Dig.Vibrator.shortFeedback();
                 PlayerPreferences.decrementGoldBalanceBy(price.gold);
-                GarageState.@get().upgradeCar(slot.car);
+                GarageState.get().upgradeCar(slot.car);
                 invalidate();
             }
             else if (PlayerPreferences.canBuyFor(price) && slot.isLocked)
             {
                 Firebase.Analytics.FirebaseAnalytics.LogEvent("unlock_slot");
                 PlayerPreferences.decrementGoldBalanceBy(price.gold);
-                GarageState.@get().unlockSlot(slot);
+                GarageState.get().unlockSlot(slot);
                 invalidate();
                 // An unlock also announces a garage state change and SlotUnlocked, which an
                 // upgrade does not.
@@ -137,9 +137,8 @@ namespace ui
             {
                 buttonImage.gameObject.SetActive(false);
                 levelText.text = string.Empty;
-                var p = CarBuilder.nextSlotUnlockPrice();
-                price = p;
-                setPrice(p);
+                price = CarBuilder.nextSlotUnlockPrice();
+                setPrice(price);
                 lockedImage.gameObject.SetActive(true);
                 infoPanel.gameObject.SetActive(false);
                 return;
@@ -210,15 +209,14 @@ namespace ui
                 return;
             }
 
-            var p = CarBuilder.upgradePriceOf(slot.car);
-            price = p;
-            if (p == null)
+            price = CarBuilder.upgradePriceOf(slot.car);
+            if (price == null)
             {
                 setMaxPrice();
             }
             else
             {
-                setPrice(p);
+                setPrice(price);
             }
         }
         
