@@ -49,7 +49,7 @@ namespace Dig
             var gameSlotData = Model.GarageState.get();
             // Half the width of the unlocked slots, with slots 2.4 units apart: 3 unlocked give
             // 3.6.
-            float centerIndex = gameSlotData.unlockedSlotsCount() * 2.4f / 2 ;
+            float halfWidth = gameSlotData.unlockedSlotsCount() * 2.4f / 2 ;
             for (int i = 0; i < gameSlotData.slots.Count; i++)
             {
                 if (gameSlotData.slots[i].isLocked)
@@ -59,7 +59,7 @@ namespace Dig
                 DigSlot newDigSlot =  Instantiate(slotPrefab).GetComponent<DigSlot>();
                 // Position uses the slot's index in the full list, so locked slots still leave
                 // their gap on the z axis.
-                newDigSlot.transform.position = new Vector3(0, 1.4f, -centerIndex + i * 2.4f);
+                newDigSlot.transform.position = new Vector3(0, 1.4f, -halfWidth + i * 2.4f);
                 gameSlots.Add(newDigSlot);   
                 newDigSlot.initialize(gameSlotData.slots[i]);
             }

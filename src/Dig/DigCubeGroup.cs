@@ -121,9 +121,9 @@ namespace Dig{
 			// getBoxChance is read as a percentage against 0–99.
 			bool hasBox = UnityEngine.Random.Range (0, 100) < CarBuilder.getBoxChance ();
 			// position of the box, if any
-			int i = UnityEngine.Random.Range(-group.radius, group.radius);
-			int j = UnityEngine.Random.Range(0, group.h);
-			int k = UnityEngine.Random.Range(-group.radius, group.radius);
+			int boxX = UnityEngine.Random.Range(-group.radius, group.radius);
+			int boxH = UnityEngine.Random.Range(0, group.h);
+			int boxY = UnityEngine.Random.Range(-group.radius, group.radius);
 
 			// Each layer gets one random colour shared by all its cubes.
 			for (int h=0; h<group.h; h++) {
@@ -136,7 +136,7 @@ namespace Dig{
 						go.transform.localScale = cubeSize * Vector3.one;
 						go.transform.parent = digCubesContainer.transform;
 
-						bool isBox = (x == i && h == j && y == k && hasBox);
+						bool isBox = (x == boxX && h == boxH && y == boxY && hasBox);
 						// Clearing the flag guarantees at most one box per group.
 						if (isBox) hasBox = false;
 
